@@ -1,0 +1,11 @@
+namespace CI.HttpClient
+{
+    public enum HttpAction
+    {
+        Delete,
+        Get,
+        Patch,
+        Post,
+        Put
+    }
+}
