@@ -1124,7 +1124,7 @@ public class gameManagerMixTube : MonoBehaviour
         else
         {
             //Ho collegamento chiama server per getto dell'ultima nella tendenza delle playlist
-            if (FactoryServer.collegatoServer() == FactoryServer.statoCollegamento.connesso){
+            if (FactoryServer.collegatoServer() == FactoryServer.statoCollegamento.collegato){
                 StartCoroutine(chiamataGetPlaylistLast());
             }
         }
@@ -1305,7 +1305,7 @@ public class gameManagerMixTube : MonoBehaviour
         {
             print("CONTROLLO COLLEGAMENTO");
             tempoControlloCollegatoReal = tempoControlloCollegato;
-            if (FactoryServer.collegatoServer() == FactoryServer.statoCollegamento.connesso)
+            if (FactoryServer.collegatoServer() == FactoryServer.statoCollegamento.collegato)
             {
                 print("COLLEGATO");
                 tempoControlloCollegatoReal = tempoControlloCollegato * 100f;
@@ -1322,7 +1322,7 @@ public class gameManagerMixTube : MonoBehaviour
             }
         }
 
-        if (FactoryServer.collegatoServer() == FactoryServer.statoCollegamento.connesso)
+        if (FactoryServer.collegatoServer() == FactoryServer.statoCollegamento.collegato)
         {
             tempoAggiornamento -= Time.unscaledDeltaTime;
             if (tempoAggiornamento <= 0f && cambiamentiPlaylistAggiorna)

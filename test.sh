@@ -1,0 +1,13 @@
+#!/usr/bin/env bash
+# Installs Mono where it is missing, builds, starts the stand-in server, runs the tests, stops it.
+set -e
+cd "$(dirname "$0")"
+if ! command -v mono >/dev/null; then
+  $( [ "$(id -u)" = 0 ] || echo sudo ) apt-get update
+  $( [ "$(id -u)" = 0 ] || echo sudo ) apt-get install -y mono-devel
+fi
+dotnet build tests/Tests.csproj -nologo -v q
+coproc SERVER { exec python3 stubs/servers.py; }
+trap 'kill $SERVER_PID' EXIT
+read -r proxy <&"${SERVER[0]}"
+UNITY_WWW_PROXY="$proxy" dotnet test tests/Tests.csproj --no-build -nologo "$@"

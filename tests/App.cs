@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+
+// The player (player/) run as a user runs it: commands typed in, the screen read back.
+sealed class App : IDisposable
+{
+    public readonly string Dati;
+    readonly Process p;
+    readonly StringBuilder log = new StringBuilder();
+
+    public App(string dati = null)
+    {
+        Dati = dati ?? Path.Combine(Path.GetTempPath(), "mixtube-" + Guid.NewGuid());
+        var psi = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe"))
+        {
+            UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
+        };
+        psi.EnvironmentVariables["UNITY_DATA_PATH"] = Dati;
+        p = Process.Start(psi);
+        p.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+        p.BeginErrorReadLine();
+    }
+
+    public void Do(params string[] comandi)
+    {
+        foreach (string c in comandi)
+        {
+            p.StandardInput.WriteLine(c);
+        }
+    }
+
+    public string Screen()
+    {
+        Do("screen");
+        var schermo = new StringBuilder();
+        string riga;
+        while ((riga = p.StandardOutput.ReadLine()) != null && riga.Length > 0)
+        {
+            schermo.AppendLine(riga);
+        }
+        return schermo.ToString();
+    }
+
+    // the screen once it shows every text given, polled until the time runs out
+    public string WaitFor(params string[] testi)
+    {
+        string schermo = string.Empty;
+        for (var fine = DateTime.Now.AddSeconds(30); DateTime.Now < fine; Thread.Sleep(200))
+        {
+            schermo = Screen();
+            if (testi.All(schermo.Contains))
+            {
+                return schermo;
+            }
+        }
+        lock (log)
+        {
+            throw new Exception("not on screen: " + string.Join(", ", testi) + "\n" + schermo + "\nlog:\n" + string.Join("\n", log.ToString().Split('\n').Reverse().Take(40).Reverse()));
+        }
+    }
+
+    public void Dispose()
+    {
+        if (!p.HasExited)
+        {
+            p.Kill();
+        }
+    }
+}
