@@ -83,6 +83,7 @@ static class Player
         gm.riempiLista = rl;
         GameObject canvas = rl.CanvasGenerale = Oggetto("CanvasGenerale", null, true, 360f, 640f, 720f, 1280f);
         rl.CanvasVideoFull = Oggetto("CanvasVideoFull", null, false);
+        Bottone("aumentaDiminuisciVideo", rl.CanvasVideoFull, rl.aumentaDiminuisciVideo);
         rl.playerTube = Oggetto("playerTube", null, false, 0f, 5.75f);
         rl.playerTube.AddComponent<MediaPlayerCtrl>();
         rl.playerTube2 = Oggetto("playerTube2", null, false, 15f, 5.75f);

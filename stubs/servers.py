@@ -260,7 +260,7 @@ class Handler(BaseHTTPRequestHandler):
             if link.hostname == host and link.path == path:
                 title = "<h1>%s</h1>" % html.escape(e["title"])
                 if e["site"] == "mtv":
-                    return self.send_html(page(title + "<blockquote>" + "<br />".join(e["lines"]) + "</blockquote>"))
+                    return self.send_html(page(title + "<blockquote>" + "<br />\n".join(e["lines"]) + "</blockquote>"))
                 return self.send_html(page(title + '<div class="lyrics"><!--sse--><p>' + "<br>".join(e["lines"])
                                            + "</p><!--/sse--></div>"))
         return False

@@ -45,22 +45,36 @@ sealed class App : IDisposable
         return schermo.ToString();
     }
 
-    // the screen once it shows every text given, polled until the time runs out
+    // the screen once it shows every text given
     public string WaitFor(params string[] testi)
+    {
+        return WaitUntil(s => testi.All(s.Contains), string.Join(", ", testi));
+    }
+
+    // the screen once the condition holds, polled until the time runs out
+    public string WaitUntil(Func<string, bool> condizione, string cosa = "")
     {
         string schermo = string.Empty;
         for (var fine = DateTime.Now.AddSeconds(30); DateTime.Now < fine; Thread.Sleep(200))
         {
             schermo = Screen();
-            if (testi.All(schermo.Contains))
+            if (condizione(schermo))
             {
                 return schermo;
             }
         }
         lock (log)
         {
-            throw new Exception("not on screen: " + string.Join(", ", testi) + "\n" + schermo + "\nlog:\n" + string.Join("\n", log.ToString().Split('\n').Reverse().Take(40).Reverse()));
+            throw new Exception("not on screen: " + cosa + "\n" + schermo + "\nlog:\n" + string.Join("\n", log.ToString().Split('\n').Reverse().Take(40).Reverse()));
         }
+    }
+
+    // the main screen, then the search bar open
+    public void OpenSearch()
+    {
+        WaitFor("panelScrittaMain");
+        Do("click ricercaBt");
+        WaitFor("cancelSearch");
     }
 
     public void Dispose()

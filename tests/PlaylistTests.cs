@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class PlaylistTests
@@ -21,6 +22,32 @@ public class PlaylistTests
             app.WaitFor("PlaylistScrollItem(Clone)/text: Rock");
             app.Do("click ScrollPlaylist/0/cancellaPl", "click cancellaPlaylist");
             Assert.DoesNotContain("PlaylistScrollItem(Clone)", app.Screen());
+        }
+    }
+}
+
+public class PlaylistSongTests
+{
+    [Fact]
+    public void SongsAddedFromResultsAreReorderedAndRemoved()
+    {
+        using (var app = new App())
+        {
+            app.WaitFor("panelScrittaMain");
+            app.Do("click playBt", "type inputNomePlaylist Rock", "click aggiungiPlaylist", "click buttonClose");
+            app.OpenSearch();
+            app.Do("type searchInput lumen drift", "click ricercaBt");
+            app.WaitFor("ResultYtScrollItem(Clone)/text: Lumen Drift - Paper Satellites");
+            app.Do("click scrollResYT/0/btAdd", "click ScrollPlaylist/0", "click scrollResYT/1/btAdd", "click ScrollPlaylist/0");
+            app.Do("click cancelSearch");
+            app.WaitFor("panelScrittaMain");
+            app.Do("click playBt", "click ScrollPlaylist/0");
+            string lista = "ResultYtScrollItem(Clone)/text: Lumen Drift - ";
+            app.WaitFor(lista + "Glass Harbor (Official Video)\n" + "CanvasGenerale/panelRisultati/scrollResYT/" + lista + "Paper Satellites");
+            app.Do("click scrollResYT/1/btSu");
+            app.WaitFor(lista + "Paper Satellites\n" + "CanvasGenerale/panelRisultati/scrollResYT/" + lista + "Glass Harbor");
+            app.Do("click scrollResYT/0/btRimuovi");
+            Assert.DoesNotContain("Paper Satellites", app.Screen());
         }
     }
 }
