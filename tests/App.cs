@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -77,9 +78,51 @@ sealed class App : IDisposable
         WaitFor("cancelSearch");
     }
 
+    // signs up a new user from the main menu and gives the password shown
+    public string SignUp(string nome)
+    {
+        WaitFor("panelScrittaMain");
+        Do("click menuButton", "type emailLogin " + nome, "click Login");
+        string riga = WaitFor("CREATE ACCOUNT COMPLETE").Split('\n').Single(r => r.Contains("RAD : "));
+        Do("click chiudiMenuMain");
+        return riga.Substring(riga.IndexOf("RAD : ") + 6).Trim();
+    }
+
+    public static string NuovoNome()
+    {
+        return "user" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    }
+
+    // the public playlists on the stand-in server, newest first
+    public static Newtonsoft.Json.Linq.JToken Pubbliche()
+    {
+        return Newtonsoft.Json.Linq.JObject.Parse(Http("https://playlist-server.example:9093/api/v1/playlist/last/30/1/"))["playlists"];
+    }
+
+    // a request of the tests' own to the stand-in server, through the stand-in of WWW
+    public static string Http(string url, UnityEngine.WWWForm form = null, string cookie = null)
+    {
+        var headers = form != null ? form.headers : new Dictionary<string, string>();
+        if (cookie != null)
+        {
+            headers["Cookie"] = cookie;
+        }
+        var www = new UnityEngine.WWW(url, form?.data, headers);
+        while (!www.isDone)
+        {
+            Thread.Sleep(20);
+        }
+        return www.text + (www.responseHeaders.ContainsKey("SET-COOKIE") ? "\n" + www.responseHeaders["SET-COOKIE"] : "");
+    }
+
     public void Dispose()
     {
-        if (!p.HasExited)
+        if (p.HasExited)
+        {
+            return;
+        }
+        Do("quit");
+        if (!p.WaitForExit(5000))
         {
             p.Kill();
         }
