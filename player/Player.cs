@@ -118,7 +118,7 @@ static class Player
         Testo("scrittaPlaylist", scritte, "PLAYLIST");
         gm.panelScrittaMain.AddComponent<panelMainScritte>();
         gm.panelLock = Oggetto("panelLock", canvas, false);
-        gm.panelLock.AddComponent<Image>();
+        gm.panelLock.AddComponent<Image>().sprite = Immagine("panelLock");
         gm.frecciaNoLogin = Oggetto("frecciaNoLogin", canvas, false);
         gm.frecciaNoLogin.AddComponent<Image>();
         gm.testoInfoMovimento = Testo("testoInfoMovimento", canvas);
@@ -292,7 +292,8 @@ static class Player
         Toggle t = g.GetComponent<Toggle>();
         Dropdown d = g.GetComponent<Dropdown>();
         Sprite s = g.GetComponent<Image>()?.sprite;
-        testo = t != null ? (t.isOn ? "[on]" : "[off]") : d != null ? "[" + d.value + "]" : s != null ? "[sprite " + s.name + " " + s.texture.width + "x" + s.texture.height + "]" : testo;
+        testo = t != null ? (t.isOn ? "[on]" : "[off]") : d != null ? "[" + d.value + "]" : s != null ? "[sprite " + s.name + " " + s.texture.width + "x" + s.texture.height + "]"
+            : g.GetComponent<Button>() != null ? "[button]" : g.GetComponent<InputField>() != null ? "[input]" : testo;
         if (!string.IsNullOrEmpty(testo))
         {
             Console.WriteLine(via + ": " + testo.Replace("\n", "\\n"));

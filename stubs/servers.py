@@ -13,6 +13,7 @@ import secrets
 import string
 import struct
 import sys
+import time
 import zlib
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, urlsplit
@@ -96,6 +97,9 @@ class Handler(BaseHTTPRequestHandler):
         self.dispatch()
 
     def dispatch(self):
+        # an answer takes as long as over the internet: the app's info dialog drops a message
+        # that comes while it opens (0.5 s), so an instant "NO RESULT" would never be seen
+        time.sleep(0.4)
         url = urlsplit(self.path)
         host = url.hostname or urlsplit("//" + self.headers.get("Host", "")).hostname or ""
         self.query = parse_qs(url.query, keep_blank_values=True)
@@ -261,7 +265,7 @@ class Handler(BaseHTTPRequestHandler):
                 title = "<h1>%s</h1>" % html.escape(e["title"])
                 if e["site"] == "mtv":
                     return self.send_html(page(title + "<blockquote>" + "<br />\n".join(e["lines"]) + "</blockquote>"))
-                return self.send_html(page(title + '<div class="lyrics"><!--sse--><p>' + "<br>".join(e["lines"])
+                return self.send_html(page(title + '<div class="lyrics"><!--sse--><p>' + "<br>\n".join(e["lines"])
                                            + "</p><!--/sse--></div>"))
         return False
 

@@ -45,9 +45,8 @@ public class AccountTests
             app.WaitFor("testoLogin: LOGIN FALLITO");
             app.Do("type inputPassword " + password, "click btLogin");
             app.WaitFor("testoLogin: LOGIN EFFETTUATO", "ACCOUNT : " + nome);
-            app.Do("click chiudiMenuMain");
-            app.WaitFor("panelScrittaMain");
-            app.Do("click playBt");
+            app.WaitUntil(s => File.ReadAllText(Path.Combine(app.Dati, "PlayerPrefs.json")).Contains("Fromserver"), "merged");
+            app.Do("click chiudiMenuMain", "click playBt");
             app.WaitFor("PlaylistScrollItem(Clone)/text: Fromserver");
             app.Dispose();
             using (var again = new App(app.Dati))

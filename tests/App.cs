@@ -78,6 +78,38 @@ sealed class App : IDisposable
         WaitFor("cancelSearch");
     }
 
+    // a playlist of the songs found by each search (the title given is the first result)
+    public void CreaPlaylist(string nome, params string[] ricercheETitoli)
+    {
+        WaitFor("panelScrittaMain");
+        Do("click playBt", "type inputNomePlaylist " + nome, "click aggiungiPlaylist", "click buttonClose");
+        OpenSearch();
+        for (int i = 0; i < ricercheETitoli.Length; i += 2)
+        {
+            Do("type searchInput " + ricercheETitoli[i], "click ricercaBt");
+            WaitFor("scrollResYT/ResultYtScrollItem(Clone)/text: " + ricercheETitoli[i + 1]);
+            Do("click scrollResYT/0/btAdd", "click ScrollPlaylist/0");
+        }
+        Do("click cancelSearch");
+        WaitFor("panelScrittaMain");
+    }
+
+    public string Log
+    {
+        get
+        {
+            lock (log)
+            {
+                return log.ToString();
+            }
+        }
+    }
+
+    public bool Ended()
+    {
+        return p.WaitForExit(10000);
+    }
+
     // signs up a new user from the main menu and gives the password shown
     public string SignUp(string nome)
     {

@@ -42,10 +42,11 @@ public class PlaylistSongTests
             app.Do("click cancelSearch");
             app.WaitFor("panelScrittaMain");
             app.Do("click playBt", "click ScrollPlaylist/0");
-            string lista = "ResultYtScrollItem(Clone)/text: Lumen Drift - ";
-            app.WaitFor(lista + "Glass Harbor (Official Video)\n" + "CanvasGenerale/panelRisultati/scrollResYT/" + lista + "Paper Satellites");
+            string glass = "ResultYtScrollItem(Clone)/text: Lumen Drift - Glass Harbor", paper = "ResultYtScrollItem(Clone)/text: Lumen Drift - Paper Satellites";
+            app.WaitUntil(s => s.Contains(paper) && s.IndexOf(glass) >= 0 && s.IndexOf(glass) < s.IndexOf(paper), "added in order");
             app.Do("click scrollResYT/1/btSu");
-            app.WaitFor(lista + "Paper Satellites\n" + "CanvasGenerale/panelRisultati/scrollResYT/" + lista + "Glass Harbor");
+            string dopo = app.Screen();
+            Assert.True(dopo.IndexOf(paper) < dopo.IndexOf(glass));
             app.Do("click scrollResYT/0/btRimuovi");
             Assert.DoesNotContain("Paper Satellites", app.Screen());
         }

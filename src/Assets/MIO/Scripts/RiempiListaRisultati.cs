@@ -582,7 +582,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 				return;
 			}
 
-			if (selezionato != null && entraPrima)
+			if (selezionato != null && entraPrima && canzonePronta)
 			{
 				int secondiOra = tempoInSecondi(plAttuale.GetSeekPosition());
 				int secondiFine = (selezionato.tempoFineS != -99 ? tempoInSecondi(selezionato.tempoFineS) : tempoInSecondi(plAttuale.GetDuration()));
