@@ -10,7 +10,7 @@ namespace DG.Tweening
 {
     public enum LogBehaviour
     {
-        Default, Verbose, ErrorsOnly
+        Verbose
     }
 
     public delegate void TweenCallback();
@@ -133,7 +133,7 @@ namespace DG.Tweening
                 else if (t.trascorso >= t.durata)
                 {
                     attivi.Remove(t);
-                    t.finito?.Invoke();
+                    Scena.Protetto(() => t.finito?.Invoke());
                 }
             }
         }

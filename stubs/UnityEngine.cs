@@ -197,11 +197,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
-    {
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         internal bool svegliato, abilitato, iniziato;
 
@@ -273,7 +269,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return genitore; }
-            set { SetParent(value); }
         }
 
         public int childCount
@@ -641,7 +636,7 @@ namespace UnityEngine
         static double ultimo;
         internal static bool avviata;
 
-        public static double Adesso
+        static double Adesso
         {
             get { return orologio.Elapsed.TotalSeconds; }
         }
@@ -737,10 +732,7 @@ namespace UnityEngine
 
         internal static void Dopo(float secondi, Action a)
         {
-            lock (attese)
-            {
-                attese.Add(new KeyValuePair<double, Action>(Adesso + secondi, a));
-            }
+            attese.Add(new KeyValuePair<double, Action>(Adesso + secondi, a));
         }
 
         internal static void Avanza(Coroutine c)
@@ -754,7 +746,7 @@ namespace UnityEngine
             });
         }
 
-        public static void Frame()
+        static void Frame()
         {
             double ora = Adesso;
             Time.deltaTime = Time.unscaledDeltaTime = (float)(ora - ultimo);
@@ -779,12 +771,8 @@ namespace UnityEngine
                     Avanza(c);
                 }
             }
-            List<KeyValuePair<double, Action>> scadute;
-            lock (attese)
-            {
-                scadute = attese.Where(a => a.Key <= ora).ToList();
-                attese.RemoveAll(scadute.Contains);
-            }
+            var scadute = attese.Where(a => a.Key <= ora).ToList();
+            attese.RemoveAll(scadute.Contains);
             foreach (var a in scadute)
             {
                 Protetto(a.Value);
