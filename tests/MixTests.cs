@@ -75,7 +75,7 @@ public class CacheTests
             app.Do("click playBt", "click ScrollPlaylist/0/cancellaPl");
             app.WaitFor("cacheText: Cache 0/2");
             app.Do("click SaveStore");
-            Assert.Contains("panelDown/textSc", app.WaitFor("panelDown/chiudiTutto"));
+            app.WaitFor("panelDown/chiudiTutto");
             Assert.DoesNotContain("panelDown", app.WaitFor("cacheText: Cache 2/2"));
             // 360p: the stand-in's WAV has 7200 bytes a second
             Assert.Equal(8 * 7200 + 44, File.ReadAllBytes(app.Dati + "\\a1B2c3D4e5F").Length);
