@@ -723,11 +723,7 @@ namespace UnityEngine
         {
             g.SetActive(false);
             g.transform.SetParent(null);
-            foreach (GameObject o in g.Albero())
-            {
-                oggetti.Remove(o);
-                o.inScena = false;
-            }
+            Prefab(g);
         }
 
         internal static void Dopo(float secondi, Action a)
