@@ -7,7 +7,8 @@ if ! command -v mono >/dev/null; then
   $( [ "$(id -u)" = 0 ] || echo sudo ) apt-get install -y mono-devel
 fi
 dotnet build tests/Tests.csproj -nologo -v q
-coproc SERVER { exec python3 stubs/servers.py; }
-trap 'kill $SERVER_PID' EXIT
+store=$(mktemp -d)
+coproc SERVER { MIXTUBE_SERVER_FILE="$store/server.json" exec python3 stubs/servers.py; }
+trap 'kill $SERVER_PID; rm -rf "$store"' EXIT
 read -r proxy <&"${SERVER[0]}"
 UNITY_WWW_PROXY="$proxy" dotnet test tests/Tests.csproj --no-build -nologo "$@"

@@ -120,7 +120,7 @@ static class Player
         gm.panelLock = Oggetto("panelLock", canvas, false);
         gm.panelLock.AddComponent<Image>().sprite = Immagine("panelLock");
         gm.frecciaNoLogin = Oggetto("frecciaNoLogin", canvas, false);
-        gm.frecciaNoLogin.AddComponent<Image>();
+        gm.frecciaNoLogin.AddComponent<Image>().sprite = Immagine("frecciaNoLogin");
         gm.testoInfoMovimento = Testo("testoInfoMovimento", canvas);
         gm.testoInfoMovimento.gameObject.SetActive(false);
         rl.imageNascosta = Oggetto("imageNascosta", canvas, true, 360f, 1000f);

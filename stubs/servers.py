@@ -2,10 +2,10 @@
 # Google, Bing, Discogs and the lyrics sites. The app reaches it through
 # UNITY_WWW_PROXY: each request arrives as plain HTTP/1.0 with the absolute URL
 # (scheme turned to http) in the request line, so we dispatch on its host.
-# Every answer is computed from catalog.json and from what was stored in memory.
+# Every answer is computed from catalog.json and from what was stored: the accounts and the
+# playlists are kept in the JSON file MIXTUBE_SERVER_FILE (by default ~/.mixtube-server.json).
 # Usage: python3 stubs/servers.py [PORT]   (prints http://127.0.0.1:PORT)
 import html
-import itertools
 import json
 import os
 import re
@@ -13,6 +13,7 @@ import secrets
 import string
 import struct
 import sys
+import threading
 import time
 import zlib
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -24,10 +25,23 @@ VIDEOS = {v["id"]: v for v in CATALOG["videos"]}
 ARTISTS = {a["id"]: a for a in CATALOG["artists"]}
 ALBUMS = {al["id"]: al for a in CATALOG["artists"] for al in a["albums"]}
 
-USERS = {}      # username -> password
+STORE = os.environ.get("MIXTUBE_SERVER_FILE") or os.path.expanduser("~/.mixtube-server.json")
+SAVED = {"users": {}, "playlists": [], "next_id": 1}
+if os.path.exists(STORE):
+    with open(STORE, encoding="utf-8") as f:
+        SAVED = json.load(f)
+USERS = SAVED["users"]  # username -> password
 SESSIONS = {}   # sessionid -> (username, csrf token)
-PLAYLISTS = {}  # id -> playlist dict
-NEXT_ID = itertools.count(1)
+PLAYLISTS = {pl["id"]: pl for pl in SAVED["playlists"]}  # id -> playlist dict
+LOCK = threading.Lock()
+
+
+def save():
+    """Writes the accounts, the playlists and the next id; called with LOCK held."""
+    SAVED["playlists"] = list(PLAYLISTS.values())
+    with open(STORE + ".tmp", "w", encoding="utf-8") as f:
+        json.dump(SAVED, f)
+    os.replace(STORE + ".tmp", STORE)
 
 
 def words(text):
@@ -139,7 +153,9 @@ class Handler(BaseHTTPRequestHandler):
             if not name or name in USERS:
                 return self.send(200)
             pw = "".join(secrets.choice(string.ascii_letters + string.digits) for _ in range(8))
-            USERS[name] = pw
+            with LOCK:
+                USERS[name] = pw
+                save()
             return self.login_answer(name, {"password": pw})
         if parts == ["login"] and self.command == "POST":
             name, pw = self.form.get("username", ""), self.form.get("password", "")
@@ -166,19 +182,25 @@ class Handler(BaseHTTPRequestHandler):
             if pl is None or pl["proprietario"] != user:
                 return self.send(404)
             if "delete" in f:
-                del PLAYLISTS[pl["id"]]
+                with LOCK:
+                    del PLAYLISTS[pl["id"]]
+                    save()
                 return self.send_json(dict({"id": pl["id"]}, **pl))
         else:
-            pl = {"id": next(NEXT_ID), "proprietario": user}
+            with LOCK:
+                pl = {"id": SAVED["next_id"], "proprietario": user}
+                SAVED["next_id"] += 1
         tempo = f.get("tempointro", "").strip().replace(",", ".")
         fields = {"pubblica": 1 if f.get("pubblica") == "1" else 0,
                   "intro": 1 if f.get("intro") == "1" else 0,
                   "tempointro": float(tempo) if tempo else 0.0,
                   "blob": f.get("blob", ""), "nome": f.get("nome", ""), "guid": f.get("guid", ""),
                   "proprietario": user, "id": pl["id"]}
-        pl.clear()
-        pl.update(fields)
-        PLAYLISTS[pl["id"]] = pl
+        with LOCK:
+            pl.clear()
+            pl.update(fields)
+            PLAYLISTS[pl["id"]] = pl
+            save()
         self.send_json(dict({"id": pl["id"]}, **pl))
 
     # ---- YouTube and Google ------------------------------------------------
