@@ -2,10 +2,7 @@
 # Installs Mono where it is missing, builds, starts the stand-in server, runs the tests, stops it.
 set -e
 cd "$(dirname "$0")"
-if ! command -v mono >/dev/null; then
-  $( [ "$(id -u)" = 0 ] || echo sudo ) apt-get update
-  $( [ "$(id -u)" = 0 ] || echo sudo ) apt-get install -y mono-devel
-fi
+./mono.sh
 dotnet build tests/Tests.csproj -nologo -v q
 store=$(mktemp -d)
 coproc SERVER { MIXTUBE_SERVER_FILE="$store/server.json" exec python3 stubs/servers.py; }
