@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using Xunit;
 
 static class Canzone
@@ -9,6 +12,16 @@ static class Canzone
     public static void Due(App app)
     {
         app.CreaPlaylist("Mixy", "glass harbor", Glass, "amber lanterns", Amber);
+    }
+
+    // a data folder whose prefs hold one playlist of the songs given, as the app saves them
+    public static string Dati(params ResultYt[] canzoni)
+    {
+        string dati = Path.Combine(Path.GetTempPath(), "mixtube-" + Guid.NewGuid());
+        Directory.CreateDirectory(dati);
+        var prefs = new Dictionary<string, string> { { "listaplaylist", "Saved|*|g1|-|" }, { "g1", string.Concat(canzoni.Select(c => c.serializza() + "|s|")) } };
+        File.WriteAllText(Path.Combine(dati, "PlayerPrefs.json"), JsonConvert.SerializeObject(prefs));
+        return dati;
     }
 
     public static string Riga(string schermo, string campo)
@@ -31,6 +44,23 @@ public class MixTests
             app.WaitFor("titoloCanzoneAttuale: " + Canzone.Glass, "tempoCanzoneAttuale: 0:07/0:08");
             app.WaitFor("titoloCanzoneAttuale: " + Canzone.Amber, "tempoCanzoneAttuale: 0:00/0:10");
             app.WaitFor("titoloCanzoneAttuale: " + Canzone.Glass, "tempoCanzoneAttuale: 0:00/0:08");
+        }
+    }
+
+    [Fact]
+    public void SongEndingBeforeTheNextIsReadyGoesOnWithoutARestart()
+    {
+        // the start cut puts the preload of the next song 0.2 s before the end
+        var iron = new ResultYt { id = "Zt4Hn8Wq1Ys", tumb = "t", titolo = "Nova Sable - Iron Petals", tempoInit = 0.15f, tempoInitS = 1800 };
+        using (var app = new App(Canzone.Dati(iron, new ResultYt { id = "a1B2c3D4e5F", tumb = "t", titolo = Canzone.Glass })))
+        {
+            app.WaitFor("panelScrittaMain");
+            app.Do("click playBt", "click ScrollPlaylist/0");
+            app.WaitFor("text: " + Canzone.Glass);
+            app.Do("click scrollResYT/0");
+            app.WaitFor("titoloCanzoneAttuale: " + iron.titolo, "tempoCanzoneAttuale: 0:11/0:12");
+            app.WaitFor("titoloCanzoneAttuale: " + Canzone.Glass, "tempoCanzoneAttuale: 0:01/0:08");
+            Assert.DoesNotContain("DEVO RIFARE", app.Log);
         }
     }
 }
@@ -91,6 +121,19 @@ public class CacheTests
             Assert.False(File.Exists(app.Dati + "\\a1B2c3D4e5F"));
             app.Do("click SaveStore", "click chiudiTutto");
             Assert.DoesNotContain("panelDown", app.Screen());
+        }
+    }
+
+    [Fact]
+    public void StoppedDownloadStartsAgainAndAVideoGoneFromYoutubeIsNotCounted()
+    {
+        using (var app = new App(Canzone.Dati(new ResultYt { id = "Zz9Yy8Xx7Ww", tumb = "t", titolo = "Removed video" }, new ResultYt { id = "a1B2c3D4e5F", tumb = "t", titolo = Canzone.Glass })))
+        {
+            app.WaitFor("panelScrittaMain");
+            app.Do("click playBt", "click ScrollPlaylist/0/cancellaPl", "click SaveStore", "click chiudiTutto", "click SaveStore");
+            app.WaitFor("panelDown/chiudiTutto");
+            Assert.Contains("cacheText: Cache 1/2", app.WaitUntil(s => s.Contains("cacheText") && !s.Contains("panelDown"), "download done"));
+            Assert.False(File.Exists(app.Dati + "\\Zz9Yy8Xx7Ww"));
         }
     }
 }

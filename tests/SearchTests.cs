@@ -80,6 +80,17 @@ public class SuggestionTests
             app.WaitFor("itemSuggerimentiCanzoni(Clone)/text: NO RESULT");
         }
     }
+
+    [Fact]
+    public void ArtistNameWithAnAmpersandIsSearchedWhole()
+    {
+        using (var app = new App())
+        {
+            app.OpenSearch();
+            app.Do("type searchInput lumen & ash", "click ricercaBt", "click ricercaBt");
+            Assert.DoesNotContain("text: Lumen Drift", app.WaitFor("itemSuggerimentiCanzoni(Clone)/text: Lumen & Ash"));
+        }
+    }
 }
 
 public class PlayTests

@@ -9,6 +9,7 @@ public class setInfo : MonoBehaviour {
 
     public void setInit(string t, float c) {
         textM.SetText(t);
+        transform.DOKill();
         tempoChiusura = c + 1;
         transform.localScale = new Vector3(1, 0);
         gameObject.SetActive(true);
@@ -22,7 +23,8 @@ public class setInfo : MonoBehaviour {
         DOTween.Init(true, true, LogBehaviour.Verbose).SetCapacity(200, 10);
     }
     void nascondi() {
-        gameObject.SetActive(false);
+        if (fatto)
+            gameObject.SetActive(false);
     }
     void Update() {
         if (fatto)

@@ -28,6 +28,12 @@ public class ChannelSearch : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
 
+        if (www.error != null)
+        {
+            gmMixtb.panelInfo.gameObject.SetActive(true);
+            gmMixtb.panelInfo.setText("Error, please retry");
+            yield break;
+        }
         gmMixtb.riempiLista.setRisultati(JSON.Parse(www.text)["items"]);
     }
 }

@@ -69,6 +69,9 @@ public class MenuPlaylist : MonoBehaviour {
     // thread che legge i dati da youtube.
     private Thread s;
 
+    // scaricamento in corso della canzone.
+    private Coroutine scaricamento;
+
     // attivo mentre scarica la cache. 
     public GameObject panelDown;
 
@@ -95,7 +98,14 @@ public class MenuPlaylist : MonoBehaviour {
                 break;
         }
 
-        link = youtube.RequestVideo(youtubeVideoIdOrUrl, qua);
+        try
+        {
+            link = youtube.RequestVideo(youtubeVideoIdOrUrl, qua);
+        }
+        catch (Exception)
+        {
+            link = null;
+        }
         print(" TROVATO " + link);
         ricerca = true;
     }
@@ -240,7 +250,13 @@ public class MenuPlaylist : MonoBehaviour {
         {
             s.Abort();
         }
-        StopCoroutine(Scarica());
+        if (scaricamento != null)
+        {
+            StopCoroutine(scaricamento);
+        }
+        scarica = false;
+        attendi = false;
+        ricerca = false;
         panelDown.SetActive(false);
 
     }
@@ -261,14 +277,22 @@ public class MenuPlaylist : MonoBehaviour {
     // scarica la cache.
     IEnumerator Scarica()
     {
+        if (link == null)
+        {
+            attendi = false;
+            yield break;
+        }
         WWW www = new WWW(link);
         yield return www;
         try
         {
             string p = Application.persistentDataPath + "\\" + youtubeVideoIdOrUrl;
             print("F PATH " + p);
-            File.WriteAllBytes(p, www.bytes);
-            print("SCRITTO ");
+            if (www.error == null)
+            {
+                File.WriteAllBytes(p, www.bytes);
+                print("SCRITTO ");
+            }
         }
         catch (Exception) { }
         attendi = false;
@@ -308,7 +332,7 @@ public class MenuPlaylist : MonoBehaviour {
         if (ricerca)
         {
             ricerca = false;
-            StartCoroutine(Scarica());
+            scaricamento = StartCoroutine(Scarica());
 
         }
     }

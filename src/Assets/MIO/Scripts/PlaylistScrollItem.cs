@@ -53,8 +53,8 @@ public class PlaylistScrollItem : OneP.InfinityScrollView.InfinityBaseItem
         if (_index < FactoryPlaylist.getPlaylist().Count)
         {
             text.text = FactoryPlaylist.getPlaylist()[_index].nome;
+            textInfo.text = "songs: " + FactoryPlaylist.getPlaylist()[_index].listacanzoni.Count + this.settaInfoTempo(FactoryPlaylist.getPlaylist()[_index]);
         }
-        textInfo.text = "songs: " + FactoryPlaylist.getPlaylist()[_index].listacanzoni.Count + this.settaInfoTempo(FactoryPlaylist.getPlaylist()[_index]);
     }
 
     // cancella la playlist.

@@ -109,7 +109,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		int minute = 0;
 		int seconds = 0;
 		millisec = (millisec / 1000);
-		while (millisec > 60)
+		while (millisec >= 60)
 		{
 			minute++;
 			millisec -= 60;
@@ -186,8 +186,8 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 				mySequence3.Append(playerTube2.transform.DOMove(new Vector3(playerTube2.transform.position.x, 9, -2f), 1.5f));
 				mySequence3.Join(playerTube2.transform.DORotate(new Vector3(0, 0, 0), 1.5f));
 
-				mySequence3.Append(playerTube.transform.DOMove(new Vector3(playerTube.transform.position.x, 9, -2f), 1.5f));
-				mySequence3.Join(playerTube.transform.DORotate(new Vector3(0, 0, 0), 1.5f));
+				mySequence4.Append(playerTube.transform.DOMove(new Vector3(playerTube.transform.position.x, 9, -2f), 1.5f));
+				mySequence4.Join(playerTube.transform.DORotate(new Vector3(0, 0, 0), 1.5f));
 				break;
 			case 69:
 				mySequence3.Append(playerTube2.transform.DOMove(new Vector3(playerTube2.transform.position.x, 14.5f, -9.2f), 1.5f));
@@ -326,6 +326,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 					indicePl = 0;
 				}
 
+				playerAttivo = plAttuale == medControl ? 0 : 1;
 				LanciaVideo(getListaRisultati()[indicePl]);
 			}
 			else
@@ -676,6 +677,10 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		}
 		else
 		{
+			if (s != null && s.IsAlive)
+			{
+				s.Abort();
+			}
 			lanciato = false;
 			s = new Thread(fun);
 			s.Start();
@@ -767,7 +772,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		{
 			return;
 		}
-		float tempoInizio = (selezionato.tempoInitS != 0 ? selezionato.tempoInitS : 0);
+		float tempoInizio = (selezionato.tempoInitS != -99 ? selezionato.tempoInitS : 0);
 		float tempoFinale = plAttuale.GetSeekPosition() - tempoInizio;
 		if (tempoFinale< 8500f && selezionato.tempoFine == 1)
         {
@@ -1258,9 +1263,9 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		yield return www;
 
 		string doc = www.text;
-		if (doc.IndexOf("</div><p class=\"mxm - lyrics__content") > 0)
+		if (doc.IndexOf("</div><p class=\"mxm-lyrics__content") > 0)
 		{
-			doc = doc.Substring(doc.IndexOf("</div><p class=\"mxm - lyrics__content"));
+			doc = doc.Substring(doc.IndexOf("</div><p class=\"mxm-lyrics__content"));
 
 			doc = doc.Substring(doc.IndexOf(">") + 1);
 
@@ -1611,7 +1616,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		titoloCerca += " lyrics";
 
 
-		string str = "https://www.google.it/search?q=" +titoloCerca.Replace(" ", "+") + "&aqs=chrome..69i57j69i61l3j0l2.1955j0j7&sourceid=chrome&ie=UTF-8";
+		string str = "https://www.google.it/search?q=" +Uri.EscapeDataString(titoloCerca) + "&aqs=chrome..69i57j69i61l3j0l2.1955j0j7&sourceid=chrome&ie=UTF-8";
 		print("URL " + str);
 		WWWForm form = new WWWForm();
 		Dictionary<string, string> headers = form.headers;
@@ -1662,7 +1667,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		titoloCerca += " lyrics";
 
 
-		string str = "https://www.bing.com/search?q=" + titoloCerca.Replace(" ", "+") + "&qs=n&form=QBRE&sp=-1&sc=1-19";
+		string str = "https://www.bing.com/search?q=" + Uri.EscapeDataString(titoloCerca) + "&qs=n&form=QBRE&sp=-1&sc=1-19";
 		print("URL BING " + str);
 		WWWForm form = new WWWForm();
 		Dictionary<string, string> headers = form.headers;

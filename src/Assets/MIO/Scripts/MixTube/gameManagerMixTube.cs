@@ -219,7 +219,7 @@ public class gameManagerMixTube : MonoBehaviour
 
         print("RISPOSTA "+ www.text + " "+ www.error);
 
-        if (pl.id == 0)
+        if (pl.id == 0 && www.text.IndexOf("\"id\": ") >= 0)
         {
             print("QUI TROVO ID");
             string ll = www.text.Substring(www.text.IndexOf( "\"id\": ")+ "\"id\": ".Length);
@@ -234,7 +234,12 @@ public class gameManagerMixTube : MonoBehaviour
 
     public void deletePlaylist(PlaylistYt yt) {
 
-        StartCoroutine(chiamataSavePlaylist(yt, true));
+        listaPldaAggiornare.Remove(yt);
+        cambiamentiPlaylistAggiorna = listaPldaAggiornare.Count > 0;
+        if (yt.id != 0)
+        {
+            StartCoroutine(chiamataSavePlaylist(yt, true));
+        }
     
     
     }
@@ -269,6 +274,10 @@ public class gameManagerMixTube : MonoBehaviour
         yield return www;
 
         print("RISPOSTA " + www.text + " " + www.error);
+        if (www.error != null)
+        {
+            yield break;
+        }
         rispostaGetPl x = JsonUtility.FromJson<rispostaGetPl>(www.text);
 
         print("PARSATO " + x.csrfmiddlewaretoken + " " + x.playlists.Length);
@@ -306,6 +315,10 @@ public class gameManagerMixTube : MonoBehaviour
         yield return www;
 
         print("RISPOSTA " + www.text + " " + www.error);
+        if (www.error != null)
+        {
+            yield break;
+        }
         rispostaGetPl x = JsonUtility.FromJson<rispostaGetPl>(www.text);
 
         print("PARSATO " + x.csrfmiddlewaretoken + " " + x.playlists.Length);
@@ -357,7 +370,7 @@ public class gameManagerMixTube : MonoBehaviour
 
         print("RISPOSTA LOGIN " + www.text);
 
-        if (www.text.Length < 1)
+        if (www.text.Length < 1 || !www.responseHeaders.ContainsKey("SET-COOKIE") || www.responseHeaders["SET-COOKIE"].IndexOf("sessionid") < 0)
         {
             print("QUI NON SONO RIUSCITO A LOGGARMI");
 
@@ -418,7 +431,7 @@ public class gameManagerMixTube : MonoBehaviour
 
         print("RISPOSTA " + www.text);
 
-        if (www.text.Length < 1)
+        if (www.text.Length < 1 || !www.responseHeaders.ContainsKey("SET-COOKIE") || www.responseHeaders["SET-COOKIE"].IndexOf("sessionid") < 0)
         {
 
             testoLogin.text = "CREATE ACCOUNT FAIL, PLEASE CHANGE";
@@ -1042,12 +1055,16 @@ public class gameManagerMixTube : MonoBehaviour
 
 
 
-        string url = "http://suggestqueries.google.com/complete/search?client=firefox&ds=yt&q=" + parola.Replace(" ", "+");
+        string url = "http://suggestqueries.google.com/complete/search?client=firefox&ds=yt&q=" + Uri.EscapeDataString(parola);
 
         print("url "+url);
 
         WWW www = new WWW(url);
         yield return www;
+        if (www.text.Length == 0)
+        {
+            yield break;
+        }
         string ff = www.text.Substring(www.text.Substring(1).IndexOf("[") + 2);
         var lg = ff.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
         int count = 1;

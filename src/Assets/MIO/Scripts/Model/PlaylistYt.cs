@@ -30,7 +30,7 @@ namespace Assets.MIO.Scripts.Model
 
         public void deserializza(string f)
         {
-            string[] dati = f.Split(new string[] { DEL }, StringSplitOptions.RemoveEmptyEntries);
+            string[] dati = f.Split(new string[] { DEL }, StringSplitOptions.None);
             this.nome = dati[0];
             this.guid = dati[1];
             if (dati.Length > 2)

@@ -39,7 +39,7 @@ public class ResultYt
     {
         try
         {
-            string[] dati = canzone.Split(new string[] { DEL }, StringSplitOptions.RemoveEmptyEntries);
+            string[] dati = canzone.Split(new string[] { DEL }, StringSplitOptions.None);
             this.id = dati[0];
 
             this.tumb = dati[1];

@@ -27,7 +27,7 @@ public class ScriptSuggerimentoCanzoni : SingletonMono<ScriptSuggerimentoCanzoni
     // all'apertura del pannello cerca gli artisti col testo della ricerca.
     void OnEnable() {
         gmMixtb = FindObjectOfType<gameManagerMixTube>();
-        StartCoroutine(chiamataDiscogs("https://api.discogs.com/database/search?type=artist&q=" + gmMixtb.searchInput.GetComponent<InputField>().text, "results", statiSuggerimentoCanzoni.artista));
+        StartCoroutine(chiamataDiscogs("https://api.discogs.com/database/search?type=artist&q=" + System.Uri.EscapeDataString(gmMixtb.searchInput.GetComponent<InputField>().text), "results", statiSuggerimentoCanzoni.artista));
     }
 
     public void cercaAlbum(int index) {

@@ -12,6 +12,7 @@ public class itemSuggerimentiCanzoni : InfinityBaseItem {
     public Button btSearch;
     public override void Reload(InfinityScrollView _infinity, int _index) {
         base.Reload(_infinity, _index);
+        StopAllCoroutines();
 
         switch (ScriptSuggerimentoCanzoni.Instance.statoAttuale) {
             case ScriptSuggerimentoCanzoni.statiSuggerimentoCanzoni.artista: {
@@ -19,6 +20,7 @@ public class itemSuggerimentiCanzoni : InfinityBaseItem {
                     if (ScriptSuggerimentoCanzoni.Instance.listaArtisti.Count == 0) {
                         btSearch.gameObject.SetActive(false);
                         avatar.gameObject.SetActive(false);
+                        text.gameObject.SetActive(true);
                         text.text = "NO RESULT";
                         return;
                     }
@@ -50,6 +52,7 @@ public class itemSuggerimentiCanzoni : InfinityBaseItem {
                     if (ScriptSuggerimentoCanzoni.Instance.listaAlbum.Count == 0) {
                         btSearch.gameObject.SetActive(false);
                         avatar.gameObject.SetActive(false);
+                        text.gameObject.SetActive(true);
                         text.text = "NO RESULT";
                         return;
                     }
@@ -73,8 +76,10 @@ public class itemSuggerimentiCanzoni : InfinityBaseItem {
                 }
             case ScriptSuggerimentoCanzoni.statiSuggerimentoCanzoni.canzoni: {
                     if (ScriptSuggerimentoCanzoni.Instance.listaCanzoni.Count == 0) {
+                        textCanzoni.gameObject.SetActive(false);
                         btSearch.gameObject.SetActive(false);
                         avatar.gameObject.SetActive(false);
+                        text.gameObject.SetActive(true);
                         text.text = "NO RESULT";
                         return;
                     }
