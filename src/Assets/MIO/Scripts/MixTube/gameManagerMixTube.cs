@@ -341,6 +341,12 @@ public class gameManagerMixTube : MonoBehaviour
 
     }
 
+    // la risposta di login o signup porta il cookie della sessione
+    private bool sessioneNellaRisposta(WWW www)
+    {
+        return www.responseHeaders.ContainsKey("SET-COOKIE") && www.responseHeaders["SET-COOKIE"].IndexOf("sessionid") >= 0;
+    }
+
     private IEnumerator chiamataLogin()
     {
 
@@ -370,7 +376,7 @@ public class gameManagerMixTube : MonoBehaviour
 
         print("RISPOSTA LOGIN " + www.text);
 
-        if (www.text.Length < 1 || !www.responseHeaders.ContainsKey("SET-COOKIE") || www.responseHeaders["SET-COOKIE"].IndexOf("sessionid") < 0)
+        if (www.text.Length < 1 || !sessioneNellaRisposta(www))
         {
             print("QUI NON SONO RIUSCITO A LOGGARMI");
 
@@ -431,7 +437,7 @@ public class gameManagerMixTube : MonoBehaviour
 
         print("RISPOSTA " + www.text);
 
-        if (www.text.Length < 1 || !www.responseHeaders.ContainsKey("SET-COOKIE") || www.responseHeaders["SET-COOKIE"].IndexOf("sessionid") < 0)
+        if (www.text.Length < 1 || !sessioneNellaRisposta(www))
         {
 
             testoLogin.text = "CREATE ACCOUNT FAIL, PLEASE CHANGE";
