@@ -81,18 +81,18 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 	bool cambio = false;
 	float tempoSwithc = 99999999999999f;
 
-	int qualchecazzo = 0;
+	int controlliBloccata = 0;
 
 	float posbkCanzone = 0;
 
 	float premutoClick = .2f;
-	int controllomassimoqualchecazzo = 0;
+	int riavviiBloccata = 0;
 
 	MediaPlayerCtrl plAttuale = null;
 	ResultYt selezionatoBk;
 
 	private bool lanciato = true;
-	float tempoqualchecazzo = 2f;
+	float tempoControlloBloccata = 2f;
 
 	public void setNullSelezionataCanzone()
 	{
@@ -477,25 +477,25 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 
 		if (statoAttuale == StatoPanelRicerca.playlist || statoAttuale == StatoPanelRicerca.dettagliolastplaylist)
 		{
-			tempoqualchecazzo -= Time.unscaledDeltaTime;
-			if (isPlayAttuale && plAttuale != null && plAttuale.GetCurrentState() != MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING && tempoqualchecazzo < 0)
+			tempoControlloBloccata -= Time.unscaledDeltaTime;
+			if (isPlayAttuale && plAttuale != null && plAttuale.GetCurrentState() != MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING && tempoControlloBloccata < 0)
 			{
 				if (posbkCanzone == plAttuale.GetSeekBarValue())
 				{
-					qualchecazzo++;
+					controlliBloccata++;
 				}
 				else
 				{
-					qualchecazzo = 0;
+					controlliBloccata = 0;
 				}
 
-				if (qualchecazzo > 3)
+				if (controlliBloccata > 3)
 				{
 					print("DEVO RIFARE ");
 					canzonePronta = false;
 					print("RIFACCIO");
-					controllomassimoqualchecazzo++;
-					if (controllomassimoqualchecazzo > 4)
+					riavviiBloccata++;
+					if (riavviiBloccata > 4)
                     {
 						print("cambiocanzone");
 						indicePl++;
@@ -513,21 +513,21 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 					
 					gmMixtb.mostraVideoDaRicerca();
 					LanciaVideo(getListaRisultati()[indicePl]);
-					tempoqualchecazzo = 8;
-					qualchecazzo = 0;
-					controllomassimoqualchecazzo = 0;
+					tempoControlloBloccata = 8;
+					controlliBloccata = 0;
+					riavviiBloccata = 0;
 					return;
 				}
 				posbkCanzone = plAttuale.GetSeekBarValue();
 
-				tempoqualchecazzo = 1;
+				tempoControlloBloccata = 1;
 			}
 			else
 			{
-				if (tempoqualchecazzo < 0)
+				if (tempoControlloBloccata < 0)
 				{
-					qualchecazzo = 0;
-					controllomassimoqualchecazzo = 0;
+					controlliBloccata = 0;
+					riavviiBloccata = 0;
 				}
 			}
 		}
@@ -544,7 +544,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 						{
 							plAttuale.SetSeekBarValue(selezionato.tempoInit);
 							saltocontrollo = 3.5f;
-							print("RICAMBIO INIT TEMPO " + plAttuale.GetSeekBarValue() + " " + selezionato.tempoInit + " " + qualchecazzo);
+							print("RICAMBIO INIT TEMPO " + plAttuale.GetSeekBarValue() + " " + selezionato.tempoInit + " " + controlliBloccata);
 						}
 						if (selezionato.tempoFine != -99 && plAttuale.GetSeekBarValue() > selezionato.tempoFine)
 						{
