@@ -67,7 +67,7 @@ public class MenuPlaylist : MonoBehaviour {
     private bool scarica = false;
 
     // thread che legge i dati da youtube.
-    private Thread s;
+    private Thread threadLink;
 
     // scaricamento in corso della canzone.
     private Coroutine scaricamento;
@@ -84,7 +84,7 @@ public class MenuPlaylist : MonoBehaviour {
     }
 
     // chiama lo youtube video 
-    public void fun()
+    public void cercaLink()
     {
         print("PARTO su " + youtubeVideoIdOrUrl);
         int qua = 144;
@@ -246,9 +246,9 @@ public class MenuPlaylist : MonoBehaviour {
     // chiude tutte i pannelli.
     public void chiudiTutto()
     {
-        if (s != null && s.IsAlive)
+        if (threadLink != null && threadLink.IsAlive)
         {
-            s.Abort();
+            threadLink.Abort();
         }
         if (scaricamento != null)
         {
@@ -320,8 +320,8 @@ public class MenuPlaylist : MonoBehaviour {
                         // Tell it to download this single video
                         nomeCanzoneCache = FactoryPlaylist.getPlaylist()[indexPlaylist].listacanzoni[posizioneCache].titolo;
                         youtubeVideoIdOrUrl = FactoryPlaylist.getPlaylist()[indexPlaylist].listacanzoni[posizioneCache].id;
-                        s = new Thread(this.fun);
-                        s.Start();
+                        threadLink = new Thread(this.cercaLink);
+                        threadLink.Start();
                         attendi = true;
                     }
                     posizioneCache++;

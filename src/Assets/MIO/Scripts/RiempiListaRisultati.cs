@@ -55,7 +55,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 
 	public StatoPanelRicerca statoAttuale = StatoPanelRicerca.ricerca;
 
-	Thread s;
+	Thread threadLink;
 
 
 
@@ -316,9 +316,9 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 			{
 				plAttuale.Stop();
 				plAttuale.UnLoad();
-				if (s != null && s.IsAlive)
+				if (threadLink != null && threadLink.IsAlive)
 				{
-					s.Abort();
+					threadLink.Abort();
 				}
 				indicePl++;
 				if (indicePl >= getListaRisultati().Count)
@@ -506,9 +506,9 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 					}
 					plAttuale.Stop();
 					plAttuale.UnLoad();
-					if (s != null && s.IsAlive)
+					if (threadLink != null && threadLink.IsAlive)
 					{
-						s.Abort();
+						threadLink.Abort();
 					}
 					
 					gmMixtb.mostraVideoDaRicerca();
@@ -630,7 +630,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		{
 			return;
 		}
-		if (!s.IsAlive)
+		if (!threadLink.IsAlive)
 		{
 			lanciato = true;
 			LoadYoutubeInTexture();
@@ -677,13 +677,13 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		}
 		else
 		{
-			if (s != null && s.IsAlive)
+			if (threadLink != null && threadLink.IsAlive)
 			{
-				s.Abort();
+				threadLink.Abort();
 			}
 			lanciato = false;
-			s = new Thread(fun);
-			s.Start();
+			threadLink = new Thread(cercaLink);
+			threadLink.Start();
 		}
 	}
 
@@ -701,8 +701,8 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		else
 		{
 			lanciato = false;
-			s = new Thread(fun);
-			s.Start();
+			threadLink = new Thread(cercaLink);
+			threadLink.Start();
 		}
 	}
 
@@ -722,7 +722,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		return true;
 	}
 
-	public void fun()
+	public void cercaLink()
 	{
 		print("PARTO");
 		link = YoutubeVideo.Instance.RequestVideo(youtubeVideoIdOrUrl, 360);
