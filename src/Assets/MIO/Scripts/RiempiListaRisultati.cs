@@ -120,7 +120,6 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 
 	public static int tempoInSecondi(float millisec)
 	{
-		int minute = 0;
 		int seconds = 0;
 		millisec = (millisec / 1000);
 		seconds = (int)millisec;
@@ -1363,22 +1362,21 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		}
 	}
 
-	private string togliCaratteriHtml(string str)
+	private string togliCaratteriHtml(string doc)
 	{
-		string str2 = str;
-		while (str2.IndexOf("<script") >= 0 && str2.IndexOf("</script>") > str2.IndexOf("<script"))
+		while (doc.IndexOf("<script") >= 0 && doc.IndexOf("</script>") > doc.IndexOf("<script"))
 		{
-			string nuovaStringa = str2.Substring(0, str2.IndexOf("<script"));
-			str2 = str2.Substring(str2.IndexOf("</script>") + "</script>".Length);
-			str2 = nuovaStringa + str2;
+			string nuovaStringa = doc.Substring(0, doc.IndexOf("<script"));
+			doc = doc.Substring(doc.IndexOf("</script>") + "</script>".Length);
+			doc = nuovaStringa + doc;
 		}
-		while (str2.IndexOf("<") >= 0 && str2.IndexOf(">") > str2.IndexOf("<"))
+		while (doc.IndexOf("<") >= 0 && doc.IndexOf(">") > doc.IndexOf("<"))
 		{
-			string nuovaStringa = str2.Substring(0, str2.IndexOf("<"));
-			str2 = str2.Substring(str2.IndexOf(">") + 1);
-			str2 = nuovaStringa + str2;
+			string nuovaStringa = doc.Substring(0, doc.IndexOf("<"));
+			doc = doc.Substring(doc.IndexOf(">") + 1);
+			doc = nuovaStringa + doc;
 		}
-		return str2;
+		return doc;
 	}
 
 	private IEnumerator cercaTitoloLyricTranslate(string url)
@@ -1603,26 +1601,22 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 		listaTestiBk.Clear();
 		gmMixtb.settaInfo("SEARCH LYRICS", 3f);
 		string titoloCerca = selezionato.titolo.ToLowerInvariant();
-		string str2 = "[";
-		string str2a = "]";
-		titoloCerca = togliParentesi(titoloCerca, str2, str2a);
+		titoloCerca = togliParentesi(titoloCerca, "[", "]");
 
-		string str3 = "(";
-		string str3a = ")";
-		titoloCerca = togliParentesi(titoloCerca, str3, str3a);
+		titoloCerca = togliParentesi(titoloCerca, "(", ")");
 
 		titoloCerca = titoloCerca.Replace("&"," ");
 
 		titoloCerca += " lyrics";
 
 
-		string str = "https://www.google.it/search?q=" +Uri.EscapeDataString(titoloCerca) + "&aqs=chrome..69i57j69i61l3j0l2.1955j0j7&sourceid=chrome&ie=UTF-8";
-		print("URL " + str);
+		string url = "https://www.google.it/search?q=" +Uri.EscapeDataString(titoloCerca) + "&aqs=chrome..69i57j69i61l3j0l2.1955j0j7&sourceid=chrome&ie=UTF-8";
+		print("URL " + url);
 		WWWForm form = new WWWForm();
 		Dictionary<string, string> headers = form.headers;
 		headers.Add("User-Agent", USERAGENT);
 
-		WWW www = new WWW(str, null, headers);
+		WWW www = new WWW(url, null, headers);
 
 		yield return www;
 
@@ -1656,24 +1650,20 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 	private IEnumerator cercaDaTitoloTestoCanzoneBing()
 	{
 		string titoloCerca = selezionato.titolo.ToLowerInvariant();
-		string str2 = "[";
-		string str2a = "]";
-		titoloCerca = togliParentesi(titoloCerca, str2, str2a);
+		titoloCerca = togliParentesi(titoloCerca, "[", "]");
 
-		string str3 = "(";
-		string str3a = ")";
-		titoloCerca = togliParentesi(titoloCerca, str3, str3a);
+		titoloCerca = togliParentesi(titoloCerca, "(", ")");
 
 		titoloCerca += " lyrics";
 
 
-		string str = "https://www.bing.com/search?q=" + Uri.EscapeDataString(titoloCerca) + "&qs=n&form=QBRE&sp=-1&sc=1-19";
-		print("URL BING " + str);
+		string url = "https://www.bing.com/search?q=" + Uri.EscapeDataString(titoloCerca) + "&qs=n&form=QBRE&sp=-1&sc=1-19";
+		print("URL BING " + url);
 		WWWForm form = new WWWForm();
 		Dictionary<string, string> headers = form.headers;
 		headers.Add("User-Agent", USERAGENT);
 
-		WWW www = new WWW(str, null, headers);
+		WWW www = new WWW(url, null, headers);
 
 		yield return www;
 
