@@ -222,10 +222,10 @@ public class gameManagerMixTube : MonoBehaviour
         if (pl.id == 0 && www.text.IndexOf("\"id\": ") >= 0)
         {
             print("QUI TROVO ID");
-            string ll = www.text.Substring(www.text.IndexOf( "\"id\": ")+ "\"id\": ".Length);
-            ll = ll.Substring(0, ll.IndexOf(","));
-            print("ID " + ll);
-            int.TryParse(ll, out  pl.id);
+            string idTesto = www.text.Substring(www.text.IndexOf( "\"id\": ")+ "\"id\": ".Length);
+            idTesto = idTesto.Substring(0, idTesto.IndexOf(","));
+            print("ID " + idTesto);
+            int.TryParse(idTesto, out  pl.id);
 
             FactoryPlaylist.salvaCambiamentiPlaylist();
         }
@@ -260,11 +260,9 @@ public class gameManagerMixTube : MonoBehaviour
         print("CHIAMATA getplLAST " + url + "?csrfmiddlewaretoken=" + FactoryServer.TOKEN);
 
         WWWForm form = new WWWForm();
-        Assets.MIO.Scripts.Factory.FactoryServer.RispostaAccount account = Assets.MIO.Scripts.Factory.FactoryServer.getUsernamePassw();
 
 
         var headers = form.headers;
-        var rawData = form.data;
 
         headers["Referer"] = url;
         headers["Cookie"] = cookie;
@@ -278,12 +276,12 @@ public class gameManagerMixTube : MonoBehaviour
         {
             yield break;
         }
-        rispostaGetPl x = JsonUtility.FromJson<rispostaGetPl>(www.text);
+        rispostaGetPl risposta = JsonUtility.FromJson<rispostaGetPl>(www.text);
 
-        print("PARSATO " + x.csrfmiddlewaretoken + " " + x.playlists.Length);
+        print("PARSATO " + risposta.csrfmiddlewaretoken + " " + risposta.playlists.Length);
 
         FactoryPlaylist.getPlaylistLast().Clear();
-        foreach (var r in x.playlists)
+        foreach (var r in risposta.playlists)
         {
             print("CREO");
             FactoryPlaylist.aggiungiPlaylistPresaDaServerLast(r);
@@ -301,11 +299,9 @@ public class gameManagerMixTube : MonoBehaviour
         print("CHIAMATA getpl " + FactoryServer.URLPLAYLIST + "?csrfmiddlewaretoken=" + FactoryServer.TOKEN);
 
         WWWForm form = new WWWForm();
-        Assets.MIO.Scripts.Factory.FactoryServer.RispostaAccount account = Assets.MIO.Scripts.Factory.FactoryServer.getUsernamePassw();
 
 
         var headers = form.headers;
-        var rawData = form.data;
 
         headers["Referer"] = FactoryServer.URLPLAYLIST;
         headers["Cookie"] = cookie;
@@ -319,11 +315,11 @@ public class gameManagerMixTube : MonoBehaviour
         {
             yield break;
         }
-        rispostaGetPl x = JsonUtility.FromJson<rispostaGetPl>(www.text);
+        rispostaGetPl risposta = JsonUtility.FromJson<rispostaGetPl>(www.text);
 
-        print("PARSATO " + x.csrfmiddlewaretoken + " " + x.playlists.Length);
+        print("PARSATO " + risposta.csrfmiddlewaretoken + " " + risposta.playlists.Length);
 
-        foreach (var r in x.playlists)
+        foreach (var r in risposta.playlists)
         {
             if (FactoryPlaylist.controllaSeEsisteConPlaylistPresaDaServer(r))
             {
@@ -355,7 +351,7 @@ public class gameManagerMixTube : MonoBehaviour
 
 
         WWWForm form = new WWWForm();
-        Assets.MIO.Scripts.Factory.FactoryServer.RispostaAccount account = Assets.MIO.Scripts.Factory.FactoryServer.getUsernamePassw();
+        FactoryServer.RispostaAccount account = FactoryServer.getUsernamePassw();
 
         print("US " + account.username);
 
@@ -389,12 +385,12 @@ public class gameManagerMixTube : MonoBehaviour
 
             print("RISPTOT");
 
-            string r1 = cookie;
+            string sessione = cookie;
             cookie = cookie.Substring(0, cookie.IndexOf(";"));
 
 
-            r1 = r1.Substring(r1.IndexOf("sessionid"));
-            cookie += ";" + r1.Substring(0, r1.IndexOf(";"));
+            sessione = sessione.Substring(sessione.IndexOf("sessionid"));
+            cookie += ";" + sessione.Substring(0, sessione.IndexOf(";"));
 
 
 
@@ -458,12 +454,12 @@ public class gameManagerMixTube : MonoBehaviour
 
             print("RISPTOT");
 
-            string r1 = cookie;
+            string sessione = cookie;
             cookie = cookie.Substring(0, cookie.IndexOf(";"));
 
 
-            r1 = r1.Substring(r1.IndexOf("sessionid"));
-            cookie += ";" + r1.Substring(0, r1.IndexOf(";"));
+            sessione = sessione.Substring(sessione.IndexOf("sessionid"));
+            cookie += ";" + sessione.Substring(0, sessione.IndexOf(";"));
 
             panelRegistratoMenu.transform.GetChild(0).GetComponent<Text>().text = "ACCOUNT : " + emailLogin.text;
             panelRegistratoMenu.transform.GetChild(1).GetComponent<Text>().text = "RAD : " + ri.password;
@@ -1071,10 +1067,10 @@ public class gameManagerMixTube : MonoBehaviour
         {
             yield break;
         }
-        string ff = www.text.Substring(www.text.Substring(1).IndexOf("[") + 2);
-        var lg = ff.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
+        string testoSuggerimenti = www.text.Substring(www.text.Substring(1).IndexOf("[") + 2);
+        var suggerimenti = testoSuggerimenti.Split(new string[] { "," }, System.StringSplitOptions.RemoveEmptyEntries);
         int count = 1;
-        foreach (var v in lg)
+        foreach (var v in suggerimenti)
         {
             print(" --> "+v.Replace("\"", string.Empty).Replace("]", string.Empty));
             GameObject go = Instantiate(PREFS_hintPanel);
