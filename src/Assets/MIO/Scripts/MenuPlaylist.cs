@@ -87,20 +87,20 @@ public class MenuPlaylist : MonoBehaviour {
     public void cercaLink()
     {
         print("PARTO su " + youtubeVideoIdOrUrl);
-        int qua = 144;
+        int qualita = 144;
         switch (FactoryUtils.sceltaAttuale)
         {
             case FactoryUtils.qualityScelta.trecentosesanta:
-                qua = 360;
+                qualita = 360;
                 break;
             case FactoryUtils.qualityScelta.quattro:
-                qua = 460;
+                qualita = 460;
                 break;
         }
 
         try
         {
-            link = youtube.RequestVideo(youtubeVideoIdOrUrl, qua);
+            link = youtube.RequestVideo(youtubeVideoIdOrUrl, qualita);
         }
         catch (Exception)
         {
@@ -286,11 +286,11 @@ public class MenuPlaylist : MonoBehaviour {
         yield return www;
         try
         {
-            string p = Application.persistentDataPath + "\\" + youtubeVideoIdOrUrl;
-            print("F PATH " + p);
+            string percorso = Application.persistentDataPath + "\\" + youtubeVideoIdOrUrl;
+            print("F PATH " + percorso);
             if (www.error == null)
             {
-                File.WriteAllBytes(p, www.bytes);
+                File.WriteAllBytes(percorso, www.bytes);
                 print("SCRITTO ");
             }
         }

@@ -62,11 +62,11 @@ public class itemSuggerimentiCanzoni : InfinityBaseItem {
                         avatar.gameObject.SetActive(true);
                     }
 
-                    Assets.MIO.Scripts.Model.AlbumDiscogs artista = ScriptSuggerimentoCanzoni.Instance.listaAlbum[_index];
-                    text.text = artista.nome;
+                    Assets.MIO.Scripts.Model.AlbumDiscogs album = ScriptSuggerimentoCanzoni.Instance.listaAlbum[_index];
+                    text.text = album.nome;
                     try {
 
-                        StartCoroutine(DownloadThumbs(artista.urlImg, avatar));
+                        StartCoroutine(DownloadThumbs(album.urlImg, avatar));
                     }
 
                     catch {
