@@ -79,7 +79,7 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 	int playerAttivo = 0;
 	int controlloStop = 0;
 	bool cambio = false;
-	float tempoSwithc = 99999999999999f;
+	float tempoSwitch = 99999999999999f;
 
 	int controlliBloccata = 0;
 
@@ -282,13 +282,13 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 			attesaCambio = tempoEntrataPrima * 1000 + 2000f;
 		}
 
-		tempoSwithc = fineCanzone - inizioCanzone;
+		tempoSwitch = fineCanzone - inizioCanzone;
 
-		if (attesaCambio > tempoSwithc)
+		if (attesaCambio > tempoSwitch)
 		{
 			if (entraPrima)
 			{
-				attesaCambio = tempoSwithc;
+				attesaCambio = tempoSwitch;
 			}
 			else
 			{
@@ -296,17 +296,17 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 			}
 		}
 
-		tempoSwithc = (inizioCanzone + attesaCambio);
-		print("TEMPOSWITCH " + tempoSwithc);
+		tempoSwitch = (inizioCanzone + attesaCambio);
+		print("TEMPOSWITCH " + tempoSwitch);
 	}
 
 	private void OnEnd()
 	{
 		Debug.Log("OnEnd " + readypl2);
-		FineCanzoneInzioAltra(!entraPrima);
+		FineCanzoneInizioAltra(!entraPrima);
 	}
 
-	private void FineCanzoneInzioAltra(bool ferma)
+	private void FineCanzoneInizioAltra(bool ferma)
 	{
 		canzonePronta = false;
 		if (statoAttuale == StatoPanelRicerca.playlist || statoAttuale == StatoPanelRicerca.dettagliolastplaylist)
@@ -597,10 +597,10 @@ public class RiempiListaRisultati : SingletonMono<RiempiListaRisultati>
 					
 				}
 			}
-			if (plAttuale.GetSeekPosition() > tempoSwithc)
+			if (plAttuale.GetSeekPosition() > tempoSwitch)
 			{
 				print("SWITCH CANZONE CON ALTRA ");
-				tempoSwithc = 100000000f;
+				tempoSwitch = 100000000f;
 				if (playerAttivo == 0)
 				{
 					playerAttivo = 1;
